@@ -57,6 +57,15 @@ namespace AppServer
                 throw new FaultException("Proveedor desconocido: " + providerName);
         }
 
+        /// <summary>An empty first item returns 1 with this refusal; else pDataIN comes back and 0.</summary>
+        static int EchoUnlessEmpty(object[] pDataIN, string refusal, out object[] pDataOUT, out string pStError)
+        {
+            bool empty = string.IsNullOrEmpty(Convert.ToString(pDataIN[0]));
+            pDataOUT = empty ? null : pDataIN;
+            pStError = empty ? refusal : "";
+            return empty ? 1 : 0;
+        }
+
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Provider("AS_ApplyUpdates", ProviderName, Delta, MaxErrors);
@@ -111,16 +120,10 @@ namespace AppServer
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Called("ProgramLogin", (object)pDataIN);
-            pDataOUT = null;
-            pStError = "";
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
-            {
-                pStError = "Usuario vacío: ingreso rechazado";
-                return 1;
-            }
-            loggedIn = true;
-            pDataOUT = pDataIN;
-            return 0;
+            int res = EchoUnlessEmpty(pDataIN, "Usuario vacío: ingreso rechazado", out pDataOUT, out pStError);
+            if (res == 0)
+                loggedIn = true;
+            return res;
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
@@ -161,15 +164,7 @@ namespace AppServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Called("EjecutarSQL", (object)pDataIN);
-            pDataOUT = null;
-            pStError = "";
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
-            {
-                pStError = "Instrucción SQL vacía";
-                return 1;
-            }
-            pDataOUT = pDataIN;
-            return 0;
+            return EchoUnlessEmpty(pDataIN, "Instrucción SQL vacía", out pDataOUT, out pStError);
         }
     }
 }
