@@ -42,8 +42,9 @@ namespace KNmCvConBD
 	    }
 
         /// <summary>
-        /// On a communication failure or timeout the update is sent once more on a fresh logged-in
-        /// channel; a second failure leaves this method uncaught.
+        /// On a communication failure the update is sent once more on a fresh logged-in channel; a
+        /// second failure leaves this method uncaught. A timeout also gets a fresh logged-in channel
+        /// but is raised, not resent, since the server may already have applied the update.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -71,13 +72,10 @@ namespace KNmCvConBD
                     return DBNull.Value;
                 return OValues;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
                 this.InicializaServer();
-                OValues = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (OValues == null)
-                    return DBNull.Value;
-                return OValues;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -544,8 +542,9 @@ namespace KNmCvConBD
 	    }
         
         /// <summary>
-        /// Like AS_ApplyUpdates, a communication failure or timeout triggers one reconnect,
-        /// re-login and retry, so the SQL may run twice if the first request reached the server.
+        /// Like AS_ApplyUpdates, a communication failure triggers one reconnect, re-login and retry;
+        /// a timeout reconnects and logs in again but is raised, so SQL the server may already have
+        /// run is not sent twice.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -574,10 +573,7 @@ namespace KNmCvConBD
             catch (System.TimeoutException ex)
             {
                 InicializaServer(); 
-                pValuesIn = (object[])pDataIN;
-                res = com.EjecutarSQL(pValuesIn, out pValueOut, out pStError);
-                pDataOUT = pValueOut;
-                return res;
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -12,7 +13,7 @@ using Xunit;
 public class KNmCvConTests : IDisposable
 {
     readonly int port;
-    readonly StringWriter printed = new StringWriter();
+    readonly DroppingWriter printed = new DroppingWriter();
     ServiceHost host;
     readonly KNmCvCon con = new KNmCvCon();
     object dataOut, ownerData;
@@ -32,6 +33,25 @@ public class KNmCvConTests : IDisposable
     public void Dispose()
     {
         host.Abort();
+    }
+
+    // Takes what the server prints; after it prints the line DropAfter, the server runs that call
+    // but its session is dropped, so the client gets no reply.
+    class DroppingWriter : StringWriter
+    {
+        public string DropAfter;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (value == DropAfter)
+                OperationContext.Current.Channel.Abort();
+        }
+
+        public int Count(string line)
+        {
+            return ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None).Count(printedLine => printedLine == line);
+        }
     }
 
     int Login(string user)
@@ -152,14 +172,18 @@ public class KNmCvConTests : IDisposable
     }
 
     [Fact]
-    public void DroppedConnection_EjecutarSQLLogsInAgainAndRetries_AS_ExecuteDoesNot()
+    public void LostReply_EjecutarSQLAndAS_ApplyUpdatesLogInAgainWithoutResending_AS_ExecuteDoesNot()
     {
         Login("ana");
-        host.Abort();
-        host = AppServer.AppServer.Open(port, "Empleados");
-        printed.GetStringBuilder().Clear();
+        printed.DropAfter = "EjecutarSQL [INSERT 1]";
+        Assert.Throws<COMException>(() => con.EjecutarSQL(new object[] { "INSERT 1" }, out dataOut, out error));
+        printed.DropAfter = "AS_ApplyUpdates Empleados [1] 0";
+        int count;
+        Assert.Throws<COMException>(() => con.AS_ApplyUpdates("Empleados", new byte[] { 1 }, 0, out count, ref ownerData));
+        Assert.Equal(1, printed.Count("EjecutarSQL [INSERT 1]"));
+        Assert.Equal(1, printed.Count("AS_ApplyUpdates Empleados [1] 0"));
+        Assert.Equal(3, printed.Count("ProgramLogin [ana,clave]"));
         Assert.Equal(0, con.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-        Assert.Contains("ProgramLogin [ana,clave]" + Environment.NewLine + "EjecutarSQL [SELECT 1]", printed.ToString());
 
         host.Abort();
         host = AppServer.AppServer.Open(port, "Empleados");

@@ -26,10 +26,13 @@ namespace AppServer
             Thread.Sleep(Timeout.Infinite);
         }
 
-        /// <summary>Opens the host at net.tcp://localhost:port/IKNmCvConWCF serving these providers.</summary>
+        /// <summary>Opens the host at net.tcp://localhost:port/IKNmCvConWCF serving these providers,
+        /// with no data or params yet.</summary>
         public static ServiceHost Open(int port, params string[] providerNames)
         {
             providers = providerNames;
+            data.Clear();
+            parameters.Clear();
             ServiceHost host = new ServiceHost(typeof(AppServer));
             host.AddServiceEndpoint(typeof(IKNmCvConWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmCvConWCF");
             host.Open();
