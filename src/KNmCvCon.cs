@@ -305,7 +305,9 @@ namespace KNmCvConBD
         {
             g_valueA = valueA; 
             g_valueB = valueB; 
-            // Replaces the channel without closing the previous one.
+            // The previous channel is aborted, so a reconnect does not leave its connection open.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)(com)).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmCvConWCF>(valueA, valueB).Channel;
         }
 
