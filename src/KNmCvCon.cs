@@ -2,7 +2,6 @@ using System;
 using Midas;
 using System.Runtime.InteropServices;
 using KNmCvConBD.ServiceReference;
-using System.Net.Mime;
 
 namespace KNmCvConBD
 {
@@ -161,7 +160,7 @@ namespace KNmCvConBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_DataRequest(ProviderName, OValues);
@@ -187,7 +186,7 @@ namespace KNmCvConBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_GetProviderNames();
@@ -215,7 +214,7 @@ namespace KNmCvConBD
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -243,7 +242,7 @@ namespace KNmCvConBD
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
 
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -564,7 +563,7 @@ namespace KNmCvConBD
             {
                 throw new System.Runtime.InteropServices.COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException ex)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 pValuesIn = (object[])pDataIN;
