@@ -203,11 +203,9 @@ namespace KNmCvConBD
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            object OValues;
             try
             {
-                OValues = com.AS_GetParams(ProviderName, ref OwnerData);
-                return OValues;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -231,11 +229,9 @@ namespace KNmCvConBD
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            object OValues;
             try
             {
-                OValues = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return OValues;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -495,8 +491,7 @@ namespace KNmCvConBD
            try
             {
                 object[] pValuesIn = (object[])pDataIN;
-                int res = com.GenerarRMT(pValuesIn);
-                return res;
+                return com.GenerarRMT(pValuesIn);
             }
             catch (System.ServiceModel.FaultException ex)
             {
