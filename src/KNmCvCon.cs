@@ -141,19 +141,19 @@ namespace KNmCvConBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] OValues;
+            object[] pValues;
 
             if (!(Data is DBNull))
-                OValues = (object[])Data;
+                pValues = (object[])Data;
             else
             {
-                OValues = new object[1];
-                OValues[0] = "";
+                pValues = new object[1];
+                pValues[0] = "";
             }
 
             try
             {
-                return com.AS_DataRequest(ProviderName, OValues);
+                return com.AS_DataRequest(ProviderName, pValues);
             }
 
             catch (System.ServiceModel.FaultException ex)
@@ -163,7 +163,7 @@ namespace KNmCvConBD
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                return com.AS_DataRequest(ProviderName, OValues);
+                return com.AS_DataRequest(ProviderName, pValues);
             }
             catch (System.TimeoutException ex)
             {
